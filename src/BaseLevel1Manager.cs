@@ -49,7 +49,7 @@ public class BaseLevel1Manager : GenericLevelManager
 				lastMinorSpawn -= 1f;
 				// Two waves in, an extra transport appears if the owl is unlocked to level 2 and
 				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= 2 && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+				if (wavesLeft == levelWaveAmount - 2 && (int)session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= 2 && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
 					wavesLeft--;

@@ -119,8 +119,8 @@ public class ConversationManager
     }
 
     /// <summary>
-    /// Rebuilds both tables from scratch, so any earlier load is discarded. Only the plot section
-    /// is read; banter entries stay null.
+    /// Rebuilds both tables from scratch, so any earlier load is discarded. A pair missing from a
+    /// section stays null in its table.
     /// </summary>
     public void LoadConversations(string file)
     {
@@ -143,20 +143,25 @@ public class ConversationManager
         {
             XElement convBase = conversations.Element("data");
 
-            XElement plotBase = convBase.Element("plot");
-            foreach (XElement conv_import in plotBase.Descendants("conversations"))
+            // Banter is read the same way as the plot, into its own table.
+            foreach (string section in new string[] { "plot", "banter" })
             {
-                // Enum.Parse throws on names not in AType, which aborts the rest of the file.
-                AllyDescriptor.AType ally1 = (AllyDescriptor.AType)(Enum.Parse(type_AType, conv_import.Attribute("ally1").Value));
-                AllyDescriptor.AType ally2 = (AllyDescriptor.AType)(Enum.Parse(type_AType, conv_import.Attribute("ally2").Value));
+                ConversationProgression[][] table = (section == "plot") ? plotConversations : banterConversations;
+                XElement plotBase = convBase.Element(section);
+                foreach (XElement conv_import in plotBase.Descendants("conversations"))
+                {
+                    // Enum.Parse throws on names not in AType, which aborts the rest of the file.
+                    AllyDescriptor.AType ally1 = (AllyDescriptor.AType)(Enum.Parse(type_AType, conv_import.Attribute("ally1").Value));
+                    AllyDescriptor.AType ally2 = (AllyDescriptor.AType)(Enum.Parse(type_AType, conv_import.Attribute("ally2").Value));
 
-                ConversationProgression convo = new ConversationProgression();
-                ReadConversations(conv_import, ref convo);
+                    ConversationProgression convo = new ConversationProgression();
+                    ReadConversations(conv_import, ref convo);
 
-                // The same object goes in both orders, so lookups are symmetric and a pair is
-                // counted from each side.
-                plotConversations[(int)ally1][(int)ally2] = convo;
-                plotConversations[(int)ally2][(int)ally1] = convo;
+                    // The same object goes in both orders, so lookups are symmetric and a pair is
+                    // counted from each side.
+                    table[(int)ally1][(int)ally2] = convo;
+                    table[(int)ally2][(int)ally1] = convo;
+                }
             }
         }
     }
@@ -183,9 +188,8 @@ public class ConversationManager
     {
         if (banterConversations[(int)a1][(int)a2] != null)
         {
-            // Random.Range with ints excludes the upper bound, so with 3 conversations idx is 2
-            // and only 0 or 1 can be picked.
-            int idx = banterConversations[(int)a1][(int)a2].conversations.Count - 1;
+            // Random.Range with ints excludes the upper bound, so every conversation can be picked.
+            int idx = banterConversations[(int)a1][(int)a2].conversations.Count;
             return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, idx)];
         }
         else

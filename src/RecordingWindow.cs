@@ -71,7 +71,7 @@ public class RecordingWindow : MonoBehaviour {
 
     public void ChooseFirstAlly(int idx) {
         // Only LOCKED is refused here; any other unlock status opens the partner list.
-        if((short) Session.getInstance().allyUnlockStatus[idx] == (short) AllyDescriptor.UnlockStatus.LOCKED) {
+        if((short) Session.getInstance().allyUnlockStatus[idx] == (short) AllyDescriptor.AllyUnlockStatus.LOCKED) {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("character_unavailable"), false, false);
         } else {
             topCharMenu.TurnOff();

@@ -120,7 +120,7 @@ public class SettingsPanel : MonoBehaviour {
         this.mainSettingsPanel.gameObject.SetActive(true);
         this.graphicSettingsPanel.pNum = this.pnum;
         this.gameplaySettingsPanel.pNum = this.pnum;
-        this.gameplaySettingsPanel.pNum = this.pnum;
+        this.gamepadSettingsPanel.pNum = this.pnum;
         this.soundSettingsPanel.pNum = this.pnum;
 
         // The panel itself has to be active before the sub-panels are switched.
@@ -492,7 +492,7 @@ public class SettingsPanel : MonoBehaviour {
         }
         
         //Load into title screen
-        SceneManager.LoadScene("TitleScene");
+        SceneManager.LoadScene("TitleScreen");
     }
 
     public void toggleP1Acceleration(bool isOn) {

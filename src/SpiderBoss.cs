@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Level 1's boss. It falls in an explosive wave and then hands its death on.
+/// </summary>
+public class SpiderBoss : MonoBehaviour
+{
+    private LevelEvents events;
+
+    public void Init(LevelEvents _events, Damageable.DeathCallback onDeath)
+    {
+        events = _events;
+        GetComponent<Damageable>().onDeath = delegate(GameObject dead)
+        {
+            events.StartCoroutine(events.ExplosiveWave(dead, false));
+            onDeath(dead);
+        };
+    }
+}

@@ -1,0 +1,8 @@
+public class WeaponDescriptor
+{
+    public enum WEAPON_TYPE
+    {
+        PLAYER_NORMAL,
+        PLAYER_HEAVY
+    }
+}
