@@ -18,21 +18,21 @@ public class Level1Scene
     public DefeatMenu defeatMenu;
     public WarningPanel warningPanel;
 
-    private static GameObject Inactive(string name)
+    public static GameObject Inactive(string name)
     {
         GameObject item = new GameObject(name);
         item.SetActive(false);
         return item;
     }
 
-    private static T Child<T>(GameObject parent, string name) where T : Component, new()
+    public static T Child<T>(GameObject parent, string name) where T : Component, new()
     {
         GameObject item = new GameObject(name);
         item.transform.parent = parent.transform;
         return item.AddComponent<T>();
     }
 
-    private static T Asset<T>(string name) where T : Object, new()
+    public static T Asset<T>(string name) where T : Object, new()
     {
         T asset = new T();
         asset.name = name;
@@ -57,14 +57,11 @@ public class Level1Scene
         return template;
     }
 
-    public static Level1Scene Build()
+    /// <summary>
+    /// The music object that every scene of the game holds.
+    /// </summary>
+    public static void BuildMusic()
     {
-        Level1Scene scene = new Level1Scene();
-
-        GameObject cameraObject = new GameObject("Main Camera");
-        Camera camera = cameraObject.AddComponent<Camera>();
-        camera.transform.position = new Vector3(0f, 0f, -10f);
-
         GameObject audio = Inactive("Music");
         MusicHandler handler = audio.AddComponent<MusicHandler>();
         handler.musicSource = audio.AddComponent<AudioSource>();
@@ -72,10 +69,15 @@ public class Level1Scene
         MusicHolder holder = audio.AddComponent<MusicHolder>();
         holder.soundtracks = new AudioClip[] { Asset<AudioClip>("soundtrack_1"), Asset<AudioClip>("soundtrack_2") };
         holder.buttonConfirm = Asset<AudioClip>("button_confirm");
+        audio.SetActive(true);
+    }
 
-        GameObject effects = Inactive("Effects");
-        effects.AddComponent<EffectDirector>().explosionPrefab = Inactive("Explosion");
-
+    /// <summary>
+    /// The speech window, hidden until a line is shown, with a blank portrait for each
+    /// character's moods and the bosses.
+    /// </summary>
+    public static DialogBox BuildDialogBox()
+    {
         GameObject box = Inactive("DialogBox");
         DialogBox db = box.AddComponent<DialogBox>();
         db.portraitImage = Child<Image>(box, "Portrait");
@@ -90,6 +92,23 @@ public class Level1Scene
         }
         db.portraits[db.portraits.Length - 2] = Asset<Sprite>("boss1");
         db.portraits[db.portraits.Length - 1] = Asset<Sprite>("boss5");
+        return db;
+    }
+
+    public static Level1Scene Build()
+    {
+        Level1Scene scene = new Level1Scene();
+
+        GameObject cameraObject = new GameObject("Main Camera");
+        Camera camera = cameraObject.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+
+        BuildMusic();
+
+        GameObject effects = Inactive("Effects");
+        effects.AddComponent<EffectDirector>().explosionPrefab = Inactive("Explosion");
+
+        DialogBox db = BuildDialogBox();
 
         GameObject warning = Inactive("WarningPanel");
         WarningPanel wPanel = warning.AddComponent<WarningPanel>();
@@ -141,7 +160,6 @@ public class Level1Scene
         boss.AddComponent<SpiderBoss>();
         waves.bossPrefab = boss;
 
-        audio.SetActive(true);
         effects.SetActive(true);
         level.SetActive(true);
 
