@@ -30,12 +30,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        private static readonly System.Random generator = new System.Random();
 
         /// <summary>
         /// The upper bound is excluded; an empty range gives min.
@@ -262,18 +257,16 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps what it was told to play; there is no sound device.
+    /// Keeps its clip and levels; there is no sound device to play them on.
     /// </summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public float volume = 1f;
         public bool mute;
-        public bool isPlaying;
 
         public void Play()
         {
-            isPlaying = clip != null;
         }
     }
 }
