@@ -3,7 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on the level object beside LevelEvents and the level's wave script: it puts the team into
-/// the level, spawns the enemies that the waves ask for and counts them until they die.
+/// the level, spawns the enemies that the waves ask for and counts them until they die. Arguments
+/// that steer a unit once it flies (speeds, turns, exits) are for the enemies' flight scripts, which
+/// this project does not hold.
 /// </summary>
 public class MasterLevelManager : MonoBehaviour
 {
@@ -168,7 +170,7 @@ public class MasterLevelManager : MonoBehaviour
     }
 
     /// <summary>
-    /// path picks the lane the followers enter on; speed and exitPath steer them once they fly.
+    /// path picks the lane the followers enter on.
     /// </summary>
     public void SpawnRandomPathFollower(GameObject[] templates, int amount, int speed, int path, int exitPath)
     {

@@ -61,6 +61,14 @@ public class LevelTests
         return scene;
     }
 
+    private static GameObject KillFirstAllyAfterIntro(Level1Scene scene)
+    {
+        EngineHost.Run(INTRO_SECONDS);
+        GameObject ally = scene.master.allies[0][0].gameObject;
+        ally.GetComponent<Damageable>().TakeDamage(1000f);
+        return ally;
+    }
+
     private static int ProgressSum()
     {
         return Session.getInstance().allyProgress.Sum(row => row.Sum(stage => stage));
@@ -194,9 +202,7 @@ public class LevelTests
     public void AllyDeathShowsItsLineThenExplodes()
     {
         Level1Scene scene = StartLevel(A.ALLIGATOR_PRIEST);
-        EngineHost.Run(INTRO_SECONDS);
-        GameObject ally = scene.master.allies[0][0].gameObject;
-        ally.GetComponent<Damageable>().TakeDamage(1000f);
+        GameObject ally = KillFirstAllyAfterIntro(scene);
 
         Assert.Equal("Alligator Priest", scene.dialogBox.nameText.text);
         Assert.StartsWith("priest_dead", scene.dialogBox.portraitImage.sprite.name);
@@ -213,9 +219,7 @@ public class LevelTests
     {
         Level1Scene scene = StartLevel(A.GENTLEMAN_SNAKE);
         Session.getInstance().settings.skipDeathAnim = true;
-        EngineHost.Run(INTRO_SECONDS);
-        GameObject ally = scene.master.allies[0][0].gameObject;
-        ally.GetComponent<Damageable>().TakeDamage(1000f);
+        GameObject ally = KillFirstAllyAfterIntro(scene);
 
         Assert.Equal("Oxelg Captain", scene.dialogBox.nameText.text);
         Assert.False(Session.getInstance().isAllyInTeam(A.GENTLEMAN_SNAKE));

@@ -34,8 +34,9 @@ public class MenuTests
         return panel;
     }
 
-    private static SettingsPanel OpenSettings(Session session)
+    private static SettingsPanel OpenSettings()
     {
+        TestScene.NewSession();
         Level1Scene.BuildMusic();
         Wired<ModalQuestionPanel>().gameObject.SetActive(true);
         SettingsPanel panel = Wired<SettingsPanel>();
@@ -47,7 +48,7 @@ public class MenuTests
     [Fact]
     public void SettingsOpenForAPlayerAndCloseWithASave()
     {
-        SettingsPanel panel = OpenSettings(TestScene.NewSession());
+        SettingsPanel panel = OpenSettings();
         bool closed = false;
         panel.closeCall = delegate { closed = true; };
         Assert.True(panel.isOpen && panel.gameObject.activeSelf);
@@ -65,8 +66,8 @@ public class MenuTests
     [Fact]
     public void SubPanelsShowTheStoredValues()
     {
-        Session session = TestScene.NewSession();
-        SettingsPanel panel = OpenSettings(session);
+        SettingsPanel panel = OpenSettings();
+        Session session = Session.getInstance();
         session.settings.musicVolume = 0.25f;
         panel.ShowSoundSettings();
         Assert.Equal(0.25f, panel.musicSlider.value);
@@ -100,8 +101,8 @@ public class MenuTests
     [Fact]
     public void SoundAndMusicSettingsReachTheAudioSources()
     {
-        Session session = TestScene.NewSession();
-        SettingsPanel panel = OpenSettings(session);
+        SettingsPanel panel = OpenSettings();
+        Session session = Session.getInstance();
         panel.ToggleSound();
         panel.ToggleMusic();
         Assert.True(MusicHandler.currentHandler.soundSource.mute && MusicHandler.currentHandler.musicSource.mute);
@@ -121,8 +122,8 @@ public class MenuTests
     [Fact]
     public void ResolutionsCollapseWrapAndApply()
     {
-        Session session = TestScene.NewSession();
-        SettingsPanel panel = OpenSettings(session);
+        SettingsPanel panel = OpenSettings();
+        Session session = Session.getInstance();
         panel.ShowGraphicSettings();
         Assert.Equal(2f, panel.resolutionSlider.maxValue);
         Assert.Equal("1920x1080", panel.selectedResolutionText.text);
@@ -147,8 +148,8 @@ public class MenuTests
     [Fact]
     public void ScreenShakeAndVibrationTurnOffAtTheirThresholds()
     {
-        Session session = TestScene.NewSession();
-        SettingsPanel panel = OpenSettings(session);
+        SettingsPanel panel = OpenSettings();
+        Session session = Session.getInstance();
         panel.screenShakeSlider.value = 0.01f;
         panel.ChangeScreenShakeAmount();
         Assert.False(session.settings.screenshakeEnabled);
@@ -170,7 +171,7 @@ public class MenuTests
     [Fact]
     public void LanguageChangeGoesBackToTheTitleScreen()
     {
-        SettingsPanel panel = OpenSettings(TestScene.NewSession());
+        SettingsPanel panel = OpenSettings();
         SceneManager.loadedScene = null;
         panel.ChangeLanguage("de");
         Assert.Null(SceneManager.loadedScene);
@@ -185,8 +186,8 @@ public class MenuTests
     [Fact]
     public void FullResetNeedsTwoConfirmations()
     {
-        Session session = TestScene.NewSession();
-        SettingsPanel panel = OpenSettings(session);
+        SettingsPanel panel = OpenSettings();
+        Session session = Session.getInstance();
         session.allyUnlockStatus[(int)A.OWL_BRUTE] = S.KNOW_ALL;
         ModalQuestionPanel question = ModalQuestionPanel.currentBox;
 
