@@ -5,11 +5,8 @@ using UnityEngine;
 /// </summary>
 public class SpiderBoss : MonoBehaviour
 {
-    private LevelEvents events;
-
-    public void Init(LevelEvents _events, Damageable.DeathCallback onDeath)
+    public void Init(LevelEvents events, Damageable.DeathCallback onDeath)
     {
-        events = _events;
         GetComponent<Damageable>().onDeath = delegate(GameObject dead)
         {
             events.StartCoroutine(events.ExplosiveWave(dead, false));
