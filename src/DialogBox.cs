@@ -57,8 +57,9 @@ public class DialogBox : MonoBehaviour
         dialogText.text = TranslationHandler.Translate(textKey);
         dyingBackground.SetActive(bgType == ActiveBgType.Dying);
         background.color = new Color(0f, 0f, 0f, semiTransparent ? 0.5f : 1f);
-        slowedDown = slowDown;
-        if (slowDown)
+        // A slowed line never speeds up a game that is already slower or frozen.
+        slowedDown = slowDown && Time.timeScale > SLOWDOWN_TIME_SCALE;
+        if (slowedDown)
         {
             Time.timeScale = SLOWDOWN_TIME_SCALE;
         }
@@ -80,7 +81,8 @@ public class DialogBox : MonoBehaviour
     private void Close()
     {
         isOpen = false;
-        if (slowedDown)
+        // A freeze that came while the line showed stays.
+        if (slowedDown && Time.timeScale == SLOWDOWN_TIME_SCALE)
         {
             Time.timeScale = 1f;
         }

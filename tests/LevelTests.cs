@@ -252,6 +252,21 @@ public class LevelTests
     }
 
     [Fact]
+    public void SecondPlayerLineDoesNotThawTheDefeat()
+    {
+        TestScene.NewSession().PrepareForGame(2, 1, false, false);
+        Level1Scene scene = Level1Scene.Build();
+        EngineHost.Run(INTRO_SECONDS);
+        Damageable[] ships = Object.FindObjectsOfType<ShipVisuals>().OrderByDescending(ship => ship.sc.playerNum).Select(ship => ship.GetComponent<Damageable>()).ToArray();
+        ships[0].TakeDamage(1000f);
+        EngineHost.Run(0.5f);
+        ships[1].TakeDamage(1000f);
+        EngineHost.Run(3.1f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(scene.defeatMenu.isActiveAndEnabled);
+    }
+
+    [Fact]
     public void BossComesAfterItsWarningAndItsFallEndsTheLevel()
     {
         Level1Scene scene = MajorWaveAt(0);

@@ -64,6 +64,16 @@ public class MenuTests
     }
 
     [Fact]
+    public void SettingsReopenedAfterASubPanelTakeInputAgain()
+    {
+        SettingsPanel panel = OpenSettings();
+        panel.ShowSoundSettings();
+        panel.Close();
+        panel.Open(false, 0);
+        Assert.True(panel.mainSettingsPanel.interactable);
+    }
+
+    [Fact]
     public void SubPanelsShowTheStoredValues()
     {
         SettingsPanel panel = OpenSettings();
@@ -214,7 +224,8 @@ public class MenuTests
     }
 
     /// <summary>
-    /// The recordings window with seven ally buttons on top and six partner buttons.
+    /// The recordings window with seven ally buttons, children of the top menu, and six partner
+    /// buttons.
     /// </summary>
     private static RecordingWindow OpenRecordings()
     {
@@ -227,14 +238,14 @@ public class MenuTests
         window.topCharMenu.rows = new GamepadMultiRowMenu.Row[] { row };
         for (int i = 0; i < row.buttons.Length; i++)
         {
-            GameObject item = Level1Scene.Inactive("Ally" + i);
+            GameObject item = new GameObject("Ally" + i);
+            item.transform.parent = window.topCharMenu.transform;
             row.buttons[i] = item.AddComponent<GamepadMultirowMenuButton>();
             row.buttons[i].indexX = i;
             row.buttons[i].parentMenu = window.topCharMenu;
             RecordingCharacterSelectionButton selection = item.AddComponent<RecordingCharacterSelectionButton>();
             selection.mainImage = Level1Scene.Child<Image>(item, "Image");
             selection.progressBar = Level1Scene.Child<Image>(Level1Scene.Child<Transform>(item, "Bar").gameObject, "Fill");
-            item.SetActive(true);
         }
         window.characterButtons = new CharacterRelationButton[6];
         for (int i = 0; i < window.characterButtons.Length; i++)
@@ -323,6 +334,19 @@ public class MenuTests
         snake.OnPointerDown(new UnityEngine.EventSystems.PointerEventData());
         Assert.Equal(Vector3.one * 1.2f, snake.transform.localScale);
         Assert.Equal(Vector3.one, owl.transform.localScale);
+    }
+
+    [Fact]
+    public void BackToTheAllyChoiceEnlargesTheChosenAlly()
+    {
+        TestScene.NewSession().allyUnlockStatus[(int)A.ALLIGATOR_PRIEST] = S.KNOW_MORE;
+        RecordingWindow window = OpenRecordings();
+        GamepadMultirowMenuButton[] buttons = window.topCharMenu.rows[0].buttons;
+        Assert.Equal(Vector3.one * 1.2f, buttons[0].transform.localScale);
+        window.ChooseFirstAlly(1);
+        window.GoToAllyChoice();
+        Assert.Equal(Vector3.one * 1.2f, buttons[1].transform.localScale);
+        Assert.Equal(Vector3.one, buttons[0].transform.localScale);
     }
 
     [Fact]

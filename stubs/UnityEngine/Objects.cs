@@ -124,8 +124,23 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Activation runs Awake the first time and OnEnable each time; deactivation stops the
-        /// object's coroutines.
+        /// Calls the named method on each script of the object that has one.
+        /// </summary>
+        public void SendMessage(string methodName)
+        {
+            foreach (Component part in components.ToArray())
+            {
+                if (part is MonoBehaviour)
+                {
+                    ((MonoBehaviour)part).Send(methodName);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Activation runs Awake the first time and OnEnable each time on the scripts of the object
+        /// and of each child that thereby becomes active in the hierarchy; deactivation stops their
+        /// coroutines.
         /// </summary>
         public void SetActive(bool value)
         {
@@ -133,7 +148,16 @@ namespace UnityEngine
             {
                 return;
             }
+            bool wasActive = activeInHierarchy;
             activeSelf = value;
+            if (wasActive != activeInHierarchy)
+            {
+                HierarchyChanged(value);
+            }
+        }
+
+        private void HierarchyChanged(bool value)
+        {
             foreach (Component part in components.ToArray())
             {
                 MonoBehaviour behaviour = part as MonoBehaviour;
@@ -148,6 +172,13 @@ namespace UnityEngine
                 else if (!value)
                 {
                     behaviour.StopCoroutines();
+                }
+            }
+            foreach (GameObject child in scene.ToArray())
+            {
+                if (child.transform.parent == transform && child.activeSelf && activeInHierarchy == value)
+                {
+                    child.HierarchyChanged(value);
                 }
             }
         }

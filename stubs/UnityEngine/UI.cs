@@ -46,7 +46,7 @@ namespace UnityEngine.UI
 
         public bool interactable = true;
 
-        public void Select()
+        public virtual void Select()
         {
             selected = this;
         }
