@@ -123,7 +123,7 @@ public class RecordingWindow : MonoBehaviour {
                 result += ("<color=red>" + (page * RecordingWindow.LINES_PER_PAGE + i + 1) + "/" + (maxProgress == Session.getInstance().allyProgress[firstAlly][secondAlly] ? maxProgress.ToString() : "?" ) + ":</color>\n");
                 ConversationManager.Converastion conversation = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType) firstAlly, (AllyDescriptor.AType) secondAlly, page * RecordingWindow.LINES_PER_PAGE + i);
                 foreach(ConversationManager.ConversationLine line in conversation.lines) {
-                    result += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(line.portrait_name)) + ":" + line.language_key.Replace("$",string.Empty) + "\n";
+                    result += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(line.portrait_name)) + ":" + TranslationHandler.Translate(line.language_key).Replace("$",string.Empty) + "\n";
                 }
             } else if(i == 0) {
                 result = TranslationHandler.Translate("no_conversations_talk_more");

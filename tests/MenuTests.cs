@@ -307,6 +307,11 @@ public class MenuTests
         Assert.Contains("\nYou know every conversation of these two.\n", window.descriptionText.text);
         window.NextPage();
         Assert.StartsWith("<color=red>1/3:</color>", window.descriptionText.text);
+
+        // A line that holds a language key, as the level's own lines do, shows its text.
+        ConversationManager.getInstance().plotConversations[0][1].conversations[0].Add(new ConversationManager.ConversationLine("robo_name", "robo_joy", "robo_boss_finisher_1"));
+        window.characterButtons[0].OnClick();
+        Assert.Contains("\nRobo:Target destroyed. On to the next one.\n", window.descriptionText.text);
     }
 
     [Fact]
