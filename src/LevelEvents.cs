@@ -76,7 +76,7 @@ public class LevelEvents : MonoBehaviour
     }
 
     /// <summary>
-    /// Over 1.3 seconds, eases the camera toward the target's current position (keeping the
+    /// Over 1.3 real seconds, eases the camera toward the target's current position (keeping the
     /// camera's depth) while zooming the orthographic size from 150 down to 45, then calls fdCb if
     /// given.
     /// </summary>
@@ -88,7 +88,7 @@ public class LevelEvents : MonoBehaviour
         {
             // Rebuilt every frame so a moving target is still followed.
             Vector3 targetPos = new Vector3(target.transform.position.x, target.transform.position.y, initialCameraPos.z);
-            t += Time.deltaTime;
+            t += Time.unscaledDeltaTime;
             gameCamera.transform.position = Vector3.Lerp(initialCameraPos, targetPos, Mathf.SmoothStep(0f, 1f, t / 1.3f));
             gameCamera.orthographicSize = Mathf.SmoothStep(150f, 45f, t / 1.3f);
             yield return null;

@@ -27,10 +27,13 @@ public class MusicHandler : MonoBehaviour
         soundSource.Play();
     }
 
+    /// <summary>
+    /// In real time, so that a game frozen on defeat still ends the fade.
+    /// </summary>
     public static IEnumerator FadeOut(AudioSource source, float seconds)
     {
         float startVolume = source.volume;
-        for (float t = 0f; t < seconds; t += Time.deltaTime)
+        for (float t = 0f; t < seconds; t += Time.unscaledDeltaTime)
         {
             source.volume = startVolume * (1f - t / seconds);
             yield return null;

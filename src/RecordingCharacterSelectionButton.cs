@@ -38,7 +38,7 @@ public class RecordingCharacterSelectionButton : MonoBehaviour, IPointerDownHand
             this.transform.localScale = Vector3.one * 1.2f;
             // Selection from the gamepad only shrinks the previous button while the menu is
             // interactable.
-            if (active != null) {
+            if (active != null && active != this) {
                 active.Deselect(false);
             }
             active = this;
@@ -54,7 +54,7 @@ public class RecordingCharacterSelectionButton : MonoBehaviour, IPointerDownHand
 
     public void OnPointerDown(PointerEventData eventData) {
         this.transform.localScale = Vector3.one * 1.2f;
-        if (active != null) {
+        if (active != null && active != this) {
             // A pointer press forces the previous button back to normal size even when the menu is
             // not interactable.
             active.Deselect(true);

@@ -15,6 +15,8 @@ namespace UnityEngine
 
         public static float deltaTime { get { return frameSeconds * timeScale; } }
 
+        public static float unscaledDeltaTime { get { return frameSeconds; } }
+
         /// <summary>
         /// Unscaled seconds of simulated frames since the host started.
         /// </summary>
