@@ -15,7 +15,7 @@ public class BaseLevel1Manager : GenericLevelManager
 	private void Start()
 	{
 		base.Start();
-		eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]
+		eventManager.StartConversation(new ConversationManager.Conversation(new ConversationManager.ConversationLine[]
 		{
 			new ConversationManager.ConversationLine("robo_name", "robo_normal", "base_level_1_objective", DialogBox.ActiveBgType.None),
 			new ConversationManager.ConversationLine("oxelg_captain", "boss5", "base_level_1_xelg_start", DialogBox.ActiveBgType.None)

@@ -31,7 +31,7 @@ public class ConversationManager
     /// One conversation: ordered lines plus display options and an optional callback to run once it
     /// ends.
     /// </summary>
-    public class Converastion
+    public class Conversation
     {
         public List<ConversationLine> lines;
         public bool slowDown;
@@ -43,7 +43,7 @@ public class ConversationManager
         /// A null contents array yields an empty conversation that lines can be appended to with
         /// Add.
         /// </summary>
-        public Converastion(ConversationLine[] contents, bool _slowDown = false, PostConvoCallback _postcallback = null, bool _semiTransparent = true)
+        public Conversation(ConversationLine[] contents, bool _slowDown = false, PostConvoCallback _postcallback = null, bool _semiTransparent = true)
         {
             lines = new List<ConversationLine>();
             if (contents != null)
@@ -67,11 +67,11 @@ public class ConversationManager
     /// </summary>
     public class ConversationProgression
     {
-        public List<Converastion> conversations;
+        public List<Conversation> conversations;
 
         public ConversationProgression()
         {
-            conversations = new List<Converastion>();
+            conversations = new List<Conversation>();
         }
     }
 
@@ -104,7 +104,7 @@ public class ConversationManager
     {
         foreach (XElement conv_import in conversationList.Descendants("conversation"))
         {
-            Converastion lines = new Converastion(null);
+            Conversation lines = new Conversation(null);
 
             foreach (XElement phrase in conv_import.Descendants("phrase"))
             {
@@ -170,7 +170,7 @@ public class ConversationManager
     /// Returns null once stage reaches the conversation count. The pair entry itself must be
     /// non-null or this throws.
     /// </summary>
-    public Converastion getCharProgressionConversation(AllyDescriptor.AType a1, AllyDescriptor.AType a2, int stage)
+    public Conversation getCharProgressionConversation(AllyDescriptor.AType a1, AllyDescriptor.AType a2, int stage)
     {
         return (plotConversations[(int)a1][(int)a2].conversations.Count > stage) ? plotConversations[(int)a1][(int)a2].conversations[stage] : null;
     }
@@ -184,7 +184,7 @@ public class ConversationManager
         return (plotConversations[(int)a1][(int)a2] != null) ? plotConversations[(int)a1][(int)a2].conversations.Count : 0;
     }
 
-    public Converastion getCharacterBanter(AllyDescriptor.AType a1, AllyDescriptor.AType a2)
+    public Conversation getCharacterBanter(AllyDescriptor.AType a1, AllyDescriptor.AType a2)
     {
         if (banterConversations[(int)a1][(int)a2] != null)
         {

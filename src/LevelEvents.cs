@@ -8,7 +8,7 @@ public class LevelEvents : MonoBehaviour
 {
 	public delegate void FocusDoneCallback();
 
-    private List<ConversationManager.Converastion> scheduledConversations = new List<ConversationManager.Converastion>();
+    private List<ConversationManager.Conversation> scheduledConversations = new List<ConversationManager.Conversation>();
 
     public AutoFadeOut autoFade;
 
@@ -36,7 +36,7 @@ public class LevelEvents : MonoBehaviour
 
     public bool deathAnimDone;
 
-    private ConversationManager.Converastion activeConversation;
+    private ConversationManager.Conversation activeConversation;
 
     private int conversationIndex;
 
@@ -257,32 +257,32 @@ public class LevelEvents : MonoBehaviour
         }
         Debug.Log("Shuffled ally list" + list.Count);
         UIUtil.ShuffleList(ref list);
-        ConversationManager.Converastion converastion = null;
+        ConversationManager.Conversation conversation = null;
         AllyDescriptor.AType aType = AllyDescriptor.AType.NONE;
         AllyDescriptor.AType aType2 = AllyDescriptor.AType.NONE;
         int k;
-        for (k = 0; k < list.Count - 1 && converastion == null; k++)
+        for (k = 0; k < list.Count - 1 && conversation == null; k++)
         {
-            for (int l = k + 1; l < list.Count && converastion == null; l++)
+            for (int l = k + 1; l < list.Count && conversation == null; l++)
             {
                 aType = list[k];
                 aType2 = list[l];
                 // Progress is looked up per ordered pair, so the order chosen after shuffling
                 // matters.
-                converastion = ConversationManager.getInstance().getCharProgressionConversation(aType, aType2, Session.getInstance().allyProgress[(int)aType][(int)aType2]);
+                conversation = ConversationManager.getInstance().getCharProgressionConversation(aType, aType2, Session.getInstance().allyProgress[(int)aType][(int)aType2]);
             }
         }
-        if (converastion == null)
+        if (conversation == null)
         {
             Debug.Log("No conversation found");
             // Picks one character from each half of the list, so the two are never the same entry.
             aType = list[UnityEngine.Random.Range(0, list.Count / 2)];
             aType2 = list[UnityEngine.Random.Range(list.Count / 2, list.Count)];
-            converastion = ConversationManager.getInstance().getCharacterBanter(aType, aType2);
+            conversation = ConversationManager.getInstance().getCharacterBanter(aType, aType2);
         }
         else if (!Session.getInstance().settings.skipPlotConversations)
         {
-            converastion.postCallback = delegate
+            conversation.postCallback = delegate
             {
                 Session.getInstance().advanceAllyRelationships(aType, aType2);
             };
@@ -291,9 +291,9 @@ public class LevelEvents : MonoBehaviour
         {
             Session.getInstance().advanceAllyRelationships(aType, aType2);
         }
-        if (converastion != null && !Session.getInstance().settings.skipPlotConversations)
+        if (conversation != null && !Session.getInstance().settings.skipPlotConversations)
         {
-            ScheduleConversation(converastion);
+            ScheduleConversation(conversation);
         }
     }
 
@@ -383,7 +383,7 @@ public class LevelEvents : MonoBehaviour
     }
 
 
-	public void ScheduleConversation(ConversationManager.Converastion conversation)
+	public void ScheduleConversation(ConversationManager.Conversation conversation)
 	{
 		scheduledConversations.Add(conversation);
 	}
@@ -393,7 +393,7 @@ public class LevelEvents : MonoBehaviour
 		return scheduledConversations.Count > 0;
 	}
 
-	public void StartConversation(ConversationManager.Converastion newConversation, bool fromScheduled = false)
+	public void StartConversation(ConversationManager.Conversation newConversation, bool fromScheduled = false)
 	{
 		// No conversation starts once all players are dead.
 		if (livingPlayers > 0)

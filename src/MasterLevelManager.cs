@@ -219,7 +219,7 @@ public class MasterLevelManager : MonoBehaviour
     {
         bigUnits--;
         boss.SetActive(false);
-        eventManager.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] { eventManager.GetRandomBossDefeatedLine() }, false, delegate
+        eventManager.StartConversation(new ConversationManager.Conversation(new ConversationManager.ConversationLine[] { eventManager.GetRandomBossDefeatedLine() }, false, delegate
         {
             session.WriteDownScore();
             session.Save(true);

@@ -121,7 +121,7 @@ public class RecordingWindow : MonoBehaviour {
                 // The total is shown only once every conversation with this pair is unlocked;
                 // before that it shows "?".
                 result += ("<color=red>" + (page * RecordingWindow.LINES_PER_PAGE + i + 1) + "/" + (maxProgress == Session.getInstance().allyProgress[firstAlly][secondAlly] ? maxProgress.ToString() : "?" ) + ":</color>\n");
-                ConversationManager.Converastion conversation = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType) firstAlly, (AllyDescriptor.AType) secondAlly, page * RecordingWindow.LINES_PER_PAGE + i);
+                ConversationManager.Conversation conversation = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType) firstAlly, (AllyDescriptor.AType) secondAlly, page * RecordingWindow.LINES_PER_PAGE + i);
                 foreach(ConversationManager.ConversationLine line in conversation.lines) {
                     result += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(line.portrait_name)) + ":" + TranslationHandler.Translate(line.language_key).Replace("$",string.Empty) + "\n";
                 }

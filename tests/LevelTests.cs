@@ -176,12 +176,12 @@ public class LevelTests
         EngineHost.Run(INTRO_SECONDS);
         KillEnemies();
         List<string> ended = new List<string>();
-        scene.events.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]
+        scene.events.ScheduleConversation(new ConversationManager.Conversation(new ConversationManager.ConversationLine[]
         {
             new ConversationManager.ConversationLine("priest_name", "priest_normal", "first line"),
             new ConversationManager.ConversationLine("snake_name", "snake_normal", "second line")
         }, false, delegate { ended.Add("first"); }));
-        scene.events.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]
+        scene.events.ScheduleConversation(new ConversationManager.Conversation(new ConversationManager.ConversationLine[]
         {
             new ConversationManager.ConversationLine("robo_name", "robo_normal", "third line")
         }, false, delegate { ended.Add("second"); }));

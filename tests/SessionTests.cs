@@ -235,7 +235,7 @@ public class SessionTests
     {
         TestScene.NewSession();
         ConversationManager conversations = ConversationManager.getInstance();
-        ConversationManager.Converastion third = conversations.getCharProgressionConversation(A.ALLIGATOR_PRIEST, A.PLAYER, 2);
+        ConversationManager.Conversation third = conversations.getCharProgressionConversation(A.ALLIGATOR_PRIEST, A.PLAYER, 2);
         Assert.Same(third, conversations.getCharProgressionConversation(A.PLAYER, A.ALLIGATOR_PRIEST, 2));
         Assert.Equal("priest_name", third.lines[1].header);
         Assert.Equal("priest_joy", third.lines[1].portrait_name);
