@@ -84,13 +84,13 @@ public class LevelEvents : MonoBehaviour
     {
         float t = 0f;
         Vector3 initialCameraPos = gameCamera.transform.position;
-        while (t < 1.3f)
+        while (t < CAMERA_FOCUS_TIME)
         {
             // Rebuilt every frame so a moving target is still followed.
             Vector3 targetPos = new Vector3(target.transform.position.x, target.transform.position.y, initialCameraPos.z);
             t += Time.unscaledDeltaTime;
-            gameCamera.transform.position = Vector3.Lerp(initialCameraPos, targetPos, Mathf.SmoothStep(0f, 1f, t / 1.3f));
-            gameCamera.orthographicSize = Mathf.SmoothStep(150f, 45f, t / 1.3f);
+            gameCamera.transform.position = Vector3.Lerp(initialCameraPos, targetPos, Mathf.SmoothStep(0f, 1f, t / CAMERA_FOCUS_TIME));
+            gameCamera.orthographicSize = Mathf.SmoothStep(150f, 45f, t / CAMERA_FOCUS_TIME);
             yield return null;
         }
         if (fdCb != null)
@@ -125,42 +125,42 @@ public class LevelEvents : MonoBehaviour
         {
             return;
         }
-        string text = string.Empty;
-        string text_sound = string.Empty;
-        string text_name = string.Empty;
+        string portrait = string.Empty;
+        string lineKey = string.Empty;
+        string nameKey = string.Empty;
         switch (aType)
         {
             case AllyDescriptor.AType.ALLIGATOR_PRIEST:
                 // Random.Range with int bounds excludes the upper one, so this picks death line 1
                 // or 2.
-                text_sound = "priest_death_" + UnityEngine.Random.Range(1, 3);
-                text = "priest_dead";
-                text_name = "priest_name";
+                lineKey = "priest_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "priest_dead";
+                nameKey = "priest_name";
                 break;
             case AllyDescriptor.AType.GENTLEMAN_SNAKE:
-                text_sound = "snake_death_" + UnityEngine.Random.Range(1, 3);
-                text = "snake_dead";
-                text_name = "snake_name";
+                lineKey = "snake_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "snake_dead";
+                nameKey = "snake_name";
                 break;
             case AllyDescriptor.AType.HUMAN_VETERAN:
-                text_sound = "veteran_death_" + UnityEngine.Random.Range(1, 3);
-                text = "veteran_dead";
-                text_name = "veteran_name";
+                lineKey = "veteran_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "veteran_dead";
+                nameKey = "veteran_name";
                 break;
             case AllyDescriptor.AType.OXELG_SAMURAI:
-                text_sound = "samurai_death_" + UnityEngine.Random.Range(1, 3);
-                text = "samurai_dead";
-                text_name = "samurai_name";
+                lineKey = "samurai_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "samurai_dead";
+                nameKey = "samurai_name";
                 break;
             case AllyDescriptor.AType.OWL_BRUTE:
-                text_sound = "owl_death_" + UnityEngine.Random.Range(1, 3);
-                text = "owl_dead";
-                text_name = "owl_name";
+                lineKey = "owl_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "owl_dead";
+                nameKey = "owl_name";
                 break;
             case AllyDescriptor.AType.UNKILLABLE_GIRL:
-                text_sound = "girl_death_" + UnityEngine.Random.Range(1, 3);
-                text = "girl_joy";
-                text_name = "girl_name";
+                lineKey = "girl_death_" + UnityEngine.Random.Range(1, 3);
+                portrait = "girl_joy";
+                nameKey = "girl_name";
                 break;
         }
         // The ally leaves the manager and the session before any effects, whichever death path is
@@ -174,7 +174,7 @@ public class LevelEvents : MonoBehaviour
         }
         else
         {
-            db.Show(text, text_name, text_sound, delegate
+            db.Show(portrait, nameKey, lineKey, delegate
             {
                 HandleDeath(deadObject);
             }, Session.getInstance().settings.dialogueSlowdown, 1f, DialogBox.ActiveBgType.Dying, true);
@@ -233,8 +233,8 @@ public class LevelEvents : MonoBehaviour
     /// </summary>
     public void SchedulePlotConversation(MasterLevelManager mlm)
     {
-        List<AllyDescriptor.AType> list = new List<AllyDescriptor.AType>();
-        list.Add(AllyDescriptor.AType.PLAYER);
+        List<AllyDescriptor.AType> characters = new List<AllyDescriptor.AType>();
+        characters.Add(AllyDescriptor.AType.PLAYER);
         for (int i = 0; i < Session.getInstance().currentPlayerAmount; i++)
         {
             if (playerDied[i])
@@ -243,30 +243,29 @@ public class LevelEvents : MonoBehaviour
             }
             for (int j = 0; j < mlm.allies[i].Count; j++)
             {
-                AllyDeathHandler component = mlm.allies[i][j].GetComponent<AllyDeathHandler>();
-                if (component != null && !list.Contains(component.allyType))
+                AllyDeathHandler deathHandler = mlm.allies[i][j].GetComponent<AllyDeathHandler>();
+                if (deathHandler != null && !characters.Contains(deathHandler.allyType))
                 {
-                    list.Add(component.allyType);
+                    characters.Add(deathHandler.allyType);
                 }
             }
         }
         // Needs at least one ally besides the player to form a pair.
-        if (list.Count <= 1)
+        if (characters.Count <= 1)
         {
             return;
         }
-        Debug.Log("Shuffled ally list" + list.Count);
-        UIUtil.ShuffleList(ref list);
+        Debug.Log("Shuffled ally list" + characters.Count);
+        UIUtil.ShuffleList(ref characters);
         ConversationManager.Conversation conversation = null;
         AllyDescriptor.AType aType = AllyDescriptor.AType.NONE;
         AllyDescriptor.AType aType2 = AllyDescriptor.AType.NONE;
-        int k;
-        for (k = 0; k < list.Count - 1 && conversation == null; k++)
+        for (int k = 0; k < characters.Count - 1 && conversation == null; k++)
         {
-            for (int l = k + 1; l < list.Count && conversation == null; l++)
+            for (int l = k + 1; l < characters.Count && conversation == null; l++)
             {
-                aType = list[k];
-                aType2 = list[l];
+                aType = characters[k];
+                aType2 = characters[l];
                 // Progress is looked up per ordered pair, so the order chosen after shuffling
                 // matters.
                 conversation = ConversationManager.getInstance().getCharProgressionConversation(aType, aType2, Session.getInstance().allyProgress[(int)aType][(int)aType2]);
@@ -276,8 +275,8 @@ public class LevelEvents : MonoBehaviour
         {
             Debug.Log("No conversation found");
             // Picks one character from each half of the list, so the two are never the same entry.
-            aType = list[UnityEngine.Random.Range(0, list.Count / 2)];
-            aType2 = list[UnityEngine.Random.Range(list.Count / 2, list.Count)];
+            aType = characters[UnityEngine.Random.Range(0, characters.Count / 2)];
+            aType2 = characters[UnityEngine.Random.Range(characters.Count / 2, characters.Count)];
             conversation = ConversationManager.getInstance().getCharacterBanter(aType, aType2);
         }
         else if (!Session.getInstance().settings.skipPlotConversations)
@@ -370,7 +369,7 @@ public class LevelEvents : MonoBehaviour
             else
             {
                 // Progress through the waves; with 10 waves and 4 left this is 0.6.
-                dMenu.Show(false, db.getPortrait("boss1"), 1f - (float)manager.activeLevel.wavesLeft / (float)manager.activeLevel.levelWaveAmount);
+                dMenu.Show(false, db.getPortrait("boss1"), 1f - (float)manager.activeLevel.wavesLeft / manager.activeLevel.levelWaveAmount);
             }
             Session.getInstance().Save(true);
         }
