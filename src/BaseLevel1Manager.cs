@@ -47,9 +47,9 @@ public class BaseLevel1Manager : GenericLevelManager
 				lastMajorSpawn = 0f;
 				// Each major wave pulls the minor timer back by one second.
 				lastMinorSpawn -= 1f;
-				// Two waves in, an extra transport appears if the owl is unlocked to level 2 and
+				// Two waves in, an extra transport appears if the owl is at KNOW_MORE or above and
 				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && (int)session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= 2 && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+				if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
 					wavesLeft--;
@@ -162,10 +162,10 @@ public class BaseLevel1Manager : GenericLevelManager
 		{
 		case 0:
 		{
-			int num = 4 + ((session.difficultyMode != Session.DIFFICULTY_MODE.INSANE) ? 0 : 4);
+			int amount = 4 + ((session.difficultyMode != Session.DIFFICULTY_MODE.INSANE) ? 0 : 4);
 			// The lower row's start moves up with count: 4 enemies gives -110 + 120 = 10, and 8 on
 			// insane gives 130.
-			masterLevelManager.SpawnTargetingEnemy(num, (!upper) ? (-110f + (float)(num * 30)) : 110f, true);
+			masterLevelManager.SpawnTargetingEnemy(amount, (!upper) ? (-110f + amount * 30) : 110f, true);
 			break;
 		}
 		case 1:
@@ -183,17 +183,17 @@ public class BaseLevel1Manager : GenericLevelManager
 			// 430.
 			for (int i = 0; i < 4; i++)
 			{
-				masterLevelManager.SpawnStraightMovingShip(masterLevelManager.stoppingShootingFighter, 400f, (!upper) ? (-113.333336f + (float)i * 20f) : (113.333336f - (float)i * 20f), 80f, Quaternion.Euler(0f, 0f, 90f));
+				masterLevelManager.SpawnStraightMovingShip(masterLevelManager.stoppingShootingFighter, 400f, (!upper) ? (-113.333336f + i * 20f) : (113.333336f - i * 20f), 80f, Quaternion.Euler(0f, 0f, 90f));
 			}
 			for (int j = 0; j < 3; j++)
 			{
-				masterLevelManager.SpawnStraightMovingShip(masterLevelManager.stoppingShootingFighter, 430f, (!upper) ? (-103.333336f + (float)j * 20f) : (103.333336f - (float)j * 20f), 80f, Quaternion.Euler(0f, 0f, 90f));
+				masterLevelManager.SpawnStraightMovingShip(masterLevelManager.stoppingShootingFighter, 430f, (!upper) ? (-103.333336f + j * 20f) : (103.333336f - j * 20f), 80f, Quaternion.Euler(0f, 0f, 90f));
 			}
 			break;
 		default:
 		{
-			int num = 2 + ((session.difficultyMode != Session.DIFFICULTY_MODE.INSANE) ? 0 : 2);
-			masterLevelManager.SpawnTargetingEnemy(num, (!upper) ? (-110f + (float)(num * 30)) : 110f, true);
+			int amount = 2 + ((session.difficultyMode != Session.DIFFICULTY_MODE.INSANE) ? 0 : 2);
+			masterLevelManager.SpawnTargetingEnemy(amount, (!upper) ? (-110f + amount * 30) : 110f, true);
 			break;
 		}
 		}
