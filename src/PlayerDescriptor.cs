@@ -103,9 +103,9 @@ public class PlayerDescriptor
             selectedPickups.Add((PickupDescriptor.PICKUP_TYPE)reader.ReadUInt32());
         }
 
-        // Saves older than version 7 have no trailing field; 2 matches the default that Reset
+        // Saves older than MAX_CHAR_SELECT have no trailing field; 2 matches the default that Reset
         // gives.
-        if (saveVer < 7)
+        if (saveVer < Session.Version.MAX_CHAR_SELECT)
         {
             maxCharactersInBattle = 2;
         }

@@ -16,7 +16,7 @@ public class Session
     /// </summary>
     public struct Version
     {
-        public const int base_level_2_objective = 0;
+        public const int INITIAL = 0;
         public const int EXTRA_SETTINGS = 1;
         public const int EXTRA_ALLIES = 2;
         public const int SHIP_UNLOCKS = 3;
@@ -85,9 +85,9 @@ public class Session
     private float lastSaveTime = -100f;
 
     /// <summary>
-    /// Must match the newest Version constant; the writer always uses this layout.
+    /// The newest Version constant; the writer always uses this layout.
     /// </summary>
-    private const int CURRENT_SAVE_FILE_VERSION = 7;
+    private const int CURRENT_SAVE_FILE_VERSION = Version.MAX_CHAR_SELECT;
     private bool saveInProgress = false;
 
     private Session()
@@ -696,11 +696,7 @@ public class Session
 
     private bool Load()
     {
-        bool loaded = false;
-
-        loaded = LoadDesktop();
-
-        return loaded;
+        return LoadDesktop();
     }
 
     private bool hasSaveFile()
@@ -797,7 +793,7 @@ public class Session
         {
             progress += allyProgress[(int)ally][i];
         }
-        return ((float)progress / (float)total);
+        return ((float)progress / total);
     }
 
     public void Unmount()
