@@ -147,8 +147,8 @@ public class ConversationManager
             foreach (string section in new string[] { "plot", "banter" })
             {
                 ConversationProgression[][] table = (section == "plot") ? plotConversations : banterConversations;
-                XElement plotBase = convBase.Element(section);
-                foreach (XElement conv_import in plotBase.Descendants("conversations"))
+                XElement sectionBase = convBase.Element(section);
+                foreach (XElement conv_import in sectionBase.Descendants("conversations"))
                 {
                     // Enum.Parse throws on names not in AType, which aborts the rest of the file.
                     AllyDescriptor.AType ally1 = (AllyDescriptor.AType)(Enum.Parse(type_AType, conv_import.Attribute("ally1").Value));
@@ -189,8 +189,8 @@ public class ConversationManager
         if (banterConversations[(int)a1][(int)a2] != null)
         {
             // Random.Range with ints excludes the upper bound, so every conversation can be picked.
-            int idx = banterConversations[(int)a1][(int)a2].conversations.Count;
-            return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, idx)];
+            int count = banterConversations[(int)a1][(int)a2].conversations.Count;
+            return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, count)];
         }
         else
         {
