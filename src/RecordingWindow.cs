@@ -71,7 +71,7 @@ public class RecordingWindow : MonoBehaviour {
 
     public void ChooseFirstAlly(int idx) {
         // Only LOCKED is refused here; any other unlock status opens the partner list.
-        if((short) Session.getInstance().allyUnlockStatus[idx] == (short) AllyDescriptor.AllyUnlockStatus.LOCKED) {
+        if(Session.getInstance().allyUnlockStatus[idx] == AllyDescriptor.AllyUnlockStatus.LOCKED) {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("character_unavailable"), false, false);
         } else {
             topCharMenu.TurnOff();
@@ -92,7 +92,7 @@ public class RecordingWindow : MonoBehaviour {
                 // gives a float division by zero rather than an exception.
                 characterButtons[i].SetAlly((AllyDescriptor.AType)j, this.db, DEFAULT_PORTRAITS[(AllyDescriptor.AType) j], new CharacterRelationButton.OnAllySelect(this.ChooseSecondAlly), 
                                             ((float) Session.getInstance().allyProgress[idx][j])/ 
-                                            ((float) maxProgress));
+                                            maxProgress);
                 j++;
             }
         }

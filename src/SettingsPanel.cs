@@ -256,7 +256,7 @@ public class SettingsPanel : MonoBehaviour {
 
     private void RefreshDialogOptions() {
         // Throws if dialogueDuration is outside the DIALOG_LINES range.
-        this.dialogDurationText.text = string.Format(TranslationHandler.Translate("dialog_time"), TranslationHandler.Translate(DIALOG_LINES[(int) this.session.settings.dialogueDuration]));
+        this.dialogDurationText.text = string.Format(TranslationHandler.Translate("dialog_time"), TranslationHandler.Translate(DIALOG_LINES[this.session.settings.dialogueDuration]));
     }
 
     public void IncreaseResolution() {
@@ -398,7 +398,7 @@ public class SettingsPanel : MonoBehaviour {
         this.screenShakeSlider.value = this.session.settings.screenshakeAmount;
         this.formatScreenshakeText();
 
-        this.dialogDurationSlider.value = (float) this.session.settings.dialogueDuration;
+        this.dialogDurationSlider.value = this.session.settings.dialogueDuration;
         this.RefreshDialogOptions();
 
         settingsTitle.text = TranslationHandler.Translate("gameplay_settings_panel");
